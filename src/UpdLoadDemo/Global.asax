@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="UpdLoadDemo.MvcApplication" Language="C#" %>
