@@ -12,13 +12,20 @@ check() {
 }
 post() { curl -s --data-urlencode "ImageData=$1" $u/Upload/ImageAct; }
 
-r=$(post 'data:image/png;base64,iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==')
+png=iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==
+saved() { curl -s $u$(sed 's/.*"Url":"\([^"]*\)".*/\1/' <<< "$1") | head -c 4; }
+r=$(post data:image/png\;base64,$png)
 check upload '"Msg":"图片上传成功！1KB"' "$r"
-url=$(sed 's/.*"Url":"\([^"]*\)".*/\1/' <<< "$r")
-check 'saved image' PNG "$(curl -s $u$url | head -c 4)"
+check 'saved image' PNG "$(saved "$r")"
+check 'declared type' GIF "$(saved "$(post data:image/gif\;base64,$png)")"
 check 'no image' '"Msg":"请选择要上传的JPG/PNG图片！"' "$(post '')"
 check 'other type' '"Msg":"仅支持JPG/PNG/GIF类型图片文件！"' "$(post 'data:text/plain;base64,aGk=')"
-check 'not an image' 'An error occurred while processing your request.' "$(post 'data:image/png;base64,AAAA')"
+check 'not an image' '"Msg":"仅支持JPG/PNG/GIF类型图片文件！"' "$(post 'data:image/png;base64,AAAA')"
+check 'cut base64' '"Msg":"仅支持JPG/PNG/GIF类型图片文件！"' "$(post 'data:image/png;base64,iVBOR')"
+d=src/UpdLoadDemo/Uploads/$(date +%Y%m)
+mv $d $d.bak && touch $d
+check 'save fails' 'An error occurred while processing your request.' "$(post data:image/png\;base64,$png)"
+rm $d && mv $d.bak $d
 check 'home page' '<input type="file"*/Upload/ImageAct' "$(curl -s $u/)"
 check about 'Your application description page.' "$(curl -s $u/Home/About)"
 check contact 'Your contact page.' "$(curl -s $u/Home/Contact)"

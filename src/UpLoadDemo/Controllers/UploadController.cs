@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Web;
 using System.Web.Mvc;
@@ -62,14 +63,25 @@ namespace UpLoadDemo.Controllers
 
             #endregion
 
-            var arr = Convert.FromBase64String(strBase64);
-            using (var ms = new MemoryStream(arr))
+            var formats = new Dictionary<string, ImageFormat> { { ".jpg", ImageFormat.Jpeg }, { ".png", ImageFormat.Png }, { ".gif", ImageFormat.Gif } };
+            byte[] arr;
+            try
             {
-                using (var bmp = new Bitmap(ms))
+                arr = Convert.FromBase64String(strBase64);
+                using (var ms = new MemoryStream(arr))
                 {
-                    //源图片什么格式就保存成什么格式
-                    bmp.Save(saveFilePath + fileName);
+                    using (var bmp = new Bitmap(ms))
+                    {
+                        //按扩展名对应的格式保存
+                        bmp.Save(saveFilePath + fileName, formats[strFileType]);
+                    }
                 }
+            }
+            catch (Exception ex) when (ex is FormatException || ex is ArgumentException)
+            {
+                ht.Add("Msg", "仅支持JPG/PNG/GIF类型图片文件！");
+                ht.Add("Url", "");
+                return Json(ht);
             }
 
             //计算图片大小
