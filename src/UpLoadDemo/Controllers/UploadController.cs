@@ -25,14 +25,14 @@ namespace UpLoadDemo.Controllers
 
             #region 格式验证
 
-            IList<KeyValuePair<string, string>> Strs = new List<KeyValuePair<string, string>>()
+            IList<KeyValuePair<string, string>> fileTypes = new List<KeyValuePair<string, string>>()
             {
                 new KeyValuePair<string,string>("data:image/jpeg;base64,",".jpg"),
                 new KeyValuePair<string,string>("data:image/png;base64,",".png"),
                 new KeyValuePair<string,string>("data:image/gif;base64,",".gif"),
             };
             var strFileType = string.Empty;
-            foreach (var item in Strs)
+            foreach (var item in fileTypes)
             {
                 if (strBase64.StartsWith(item.Key))
                 {
